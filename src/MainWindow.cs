@@ -54,9 +54,8 @@ namespace EMAILV2
                 MessageBox.Show("Nastąpił błąd logowania", "Błąd");
                 aaa = false;
             }
+            if (!aaa) return;
 
-            // Folders are listed even when authentication failed; the window is shown only when it
-            // succeeded.
             UstawFoldery();
             OtworzFolder(imapClient.Inbox);
 
@@ -199,7 +198,7 @@ namespace EMAILV2
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-           
+            imapClient.Disconnect(true);
         }
 
         private void Wyslij_Button_Click(object sender, RoutedEventArgs e)
