@@ -42,15 +42,16 @@ namespace EMAILV2
 
 
             imapClient = new ImapClient();
-            imapClient.Connect("imap.wp.pl", 993, true);
             bool aaa;
             try
             {
+                imapClient.Connect("imap.wp.pl", 993, true);
                 imapClient.Authenticate(login, haslo);
                 aaa = true;
             }
             catch
             {
+                imapClient.Dispose();
                 MessageBox.Show("Nastąpił błąd logowania", "Błąd");
                 aaa = false;
             }
@@ -136,7 +137,6 @@ namespace EMAILV2
 
             for (int i = messageCount-1; i >= numerek; i--)
             {
-                flagaReady = false;
                 // Array slot j counts messages already fetched in this folder, so slot order
                 // matches list box order; OtworzFolder resets j.
                 tablicaMailiDlaListBoxa[j] = currentFolder.GetMessage(i);
@@ -145,9 +145,6 @@ namespace EMAILV2
                 // Raised once per message so the list fills one row at a time instead of after all
                 // ten.
                 if (MailEventHandler != null) MailEventHandler(this, EventArgs.Empty);
-                // flagaReady is false only while one GetMessage is in flight; folder double-clicks
-                // are ignored during that window.
-                flagaReady = true;
             }
 
             
@@ -166,9 +163,20 @@ namespace EMAILV2
 
         public void TaskHandler(object sender, RoutedEventArgs e)
         {
+            // flagaReady is false from the click until the whole batch ends, so neither another
+            // download nor a folder double-click runs beside it on the one IMAP client.
+            if (!flagaReady) return;
+            flagaReady = false;
             Action download = () =>
             {
-                GetNewMail();
+                try
+                {
+                    GetNewMail();
+                }
+                finally
+                {
+                    flagaReady = true;
+                }
             };
             Task.Run(download);
         }
@@ -205,7 +213,15 @@ namespace EMAILV2
         {
             Wysylanie w = new Wysylanie();
 
-            w.Init(loginW, hasloW);
+            try
+            {
+                w.Init(loginW, hasloW);
+            }
+            catch
+            {
+                MessageBox.Show("Nastąpił błąd logowania", "Błąd");
+                return;
+            }
             w.Show();
         }
     }

@@ -42,21 +42,35 @@ namespace EMAILV2
 
         private void Button_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            var message = new MimeMessage();
-            message.From.Add(new MailboxAddress(login, login));
-            message.To.Add(new MailboxAddress(TextBox_Do.Text, TextBox_Do.Text));
-            message.Subject = TextBox_Temat.Text;
-            // Body is sent as a single plain-text part, with no HTML alternative.
-            message.Body = new TextPart("plain")
+            try
             {
-                Text = TextBox_Tresc.Text
-            };
+                var message = new MimeMessage();
+                message.From.Add(new MailboxAddress(login, login));
+                message.To.Add(new MailboxAddress(TextBox_Do.Text, TextBox_Do.Text));
+                message.Subject = TextBox_Temat.Text;
+                // Body is sent as a single plain-text part, with no HTML alternative.
+                message.Body = new TextPart("plain")
+                {
+                    Text = TextBox_Tresc.Text
+                };
 
-            smtpClient.Send(message);
+                smtpClient.Send(message);
+            }
+            catch
+            {
+                // The window stays open with what was typed, so that nothing is lost.
+                MessageBox.Show("Nastąpił błąd wysyłania", "Błąd");
+                return;
+            }
             // Disconnecting after the first send means this window can send only one message; the
             // client is not reconnected.
             smtpClient.Disconnect(true);
             this.Close();
+        }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            smtpClient.Dispose();
         }
     }
 }
