@@ -42,26 +42,26 @@ namespace EMAILV2
 
 
             imapClient = new ImapClient();
-            bool aaa;
+            bool zalogowano;
             try
             {
                 imapClient.Connect("imap.wp.pl", 993, true);
                 imapClient.Authenticate(login, haslo);
-                aaa = true;
+                zalogowano = true;
             }
             catch
             {
                 imapClient.Dispose();
                 MessageBox.Show("Nastąpił błąd logowania", "Błąd");
-                aaa = false;
+                zalogowano = false;
             }
-            if (!aaa) return;
+            if (!zalogowano) return;
 
             UstawFoldery();
             OtworzFolder(imapClient.Inbox);
 
             MailEventHandler += DispatcherHandler;
-            if (aaa) Show();
+            if (zalogowano) Show();
             
 
 
