@@ -74,8 +74,8 @@ namespace EMAILV2
             foreach (var folder in top.GetSubfolders())
             {
                 ListBoxItem item = new ListBoxItem() { Content = folder.Name };
-                var myResourceDictionary = this.FindResource("stylFoldery");
-                item.Style = (Style)myResourceDictionary;
+                var stylFoldery = this.FindResource("stylFoldery");
+                item.Style = (Style)stylFoldery;
 
                 Foldery_ListBox.Items.Add(item);
 
@@ -86,7 +86,7 @@ namespace EMAILV2
                     // The name is built as parent/child for the GetFolder lookup on double-click,
                     // so it relies on "/" being the server's separator.
                     ListBoxItem item2 = new ListBoxItem() { Content = folder.Name + "/" + fol.Name };
-                    item2.Style = (Style)myResourceDictionary;
+                    item2.Style = (Style)stylFoldery;
                     item2.MouseDoubleClick += Foldery_MouseDoubleClick;
                     Foldery_ListBox.Items.Add(item2);
                 }
